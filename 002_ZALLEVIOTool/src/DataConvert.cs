@@ -141,6 +141,7 @@ namespace ZALLEVIO.Tool
             {
                 if (DateTime.TryParse(value, out dt))
                 {
+                    success = true;
                     time = dt;
                 }
             }
