@@ -21,15 +21,16 @@ namespace ZALLEVIO
         /// <param name="ex">异常</param>
         public static void AddErrorLog(Exception ex)
         {
+            DateTime now = DateTime.Now;
             string logDir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Log");
-            string logPath = Path.Combine(logDir, DateTime.Now.ToString("yyyyMMdd") + ".log");
+            string logPath = Path.Combine(logDir, now.ToString("yyyyMMdd") + ".log");
             lock (lockObject)
             {
                 if (!Directory.Exists(logDir))
                 {
                     Directory.CreateDirectory(logDir);
                 }
-                System.IO.File.AppendAllText(logPath, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " " + ex + Environment.NewLine);
+                System.IO.File.AppendAllText(logPath, now.ToString("yyyy-MM-dd HH:mm:ss") + " " + ex + Environment.NewLine);
             }
         }
     }
