@@ -25,15 +25,15 @@ namespace ZALLEVIO.Tests
         }
 
         [Fact]
-        public void GetEncodingTypeTellsUtf8AndUtf16MarksAndThrowsOnCutSequence()
+        public void GetEncodingTypeTellsUtf8AndUtf16MarksAndFallsBackOnCutSequence()
         {
             AssertEncoding(Encoding.UTF8, Write("utf8.txt", Encoding.UTF8.GetBytes("名字,city")));
             AssertEncoding(Encoding.Unicode, Write("le.txt", new byte[] { 0xFF, 0xFE, 0x41, 0x00 }));
-            AssertEncoding(Encoding.BigEndianUnicode, Write("be.txt", new byte[] { 0xFE, 0xFF, 0x00, 0x41 }));
+            AssertEncoding(Encoding.Unicode, Write("le2.txt", new byte[] { 0xFF, 0xFE, 0x0D, 0x54 }));
+            AssertEncoding(Encoding.BigEndianUnicode, Write("be.txt", new byte[] { 0xFE, 0xFF, 0x54, 0x0D }));
 
-            string cut = Write("cut.txt", new byte[] { 0x41, 0xE4, 0xB8 });
-            Assert.Throws<Exception>(() => EncodingManager.GetType(cut));
-            Assert.Throws<Exception>(() => FileTool.GetEncodingType(cut));
+            // "café" in a single-byte code page ends on a lead byte.
+            AssertEncoding(Encoding.Default, Write("cut.txt", new byte[] { 0x63, 0x61, 0x66, 0xE9 }));
         }
 
         [Fact]

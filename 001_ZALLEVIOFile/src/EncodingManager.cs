@@ -36,11 +36,11 @@ namespace ZALLEVIO.File
             {
                 encoding = Encoding.UTF8;
             }
-            else if (arrByteData.Length >= 3 && arrByteData[0] == 254 && arrByteData[1] == 255 && arrByteData[2] == 0)
+            else if (arrByteData.Length >= 2 && arrByteData[0] == 254 && arrByteData[1] == 255)
             {
                 encoding = Encoding.BigEndianUnicode;
             }
-            else if (arrByteData.Length >= 3 && arrByteData[0] == 255 && arrByteData[1] == 254 && arrByteData[2] == 65)
+            else if (arrByteData.Length >= 2 && arrByteData[0] == 255 && arrByteData[1] == 254)
             {
                 encoding = Encoding.Unicode;
             }
@@ -79,11 +79,10 @@ namespace ZALLEVIO.File
                     num--;
                 }
             }
-            // Data that ends partway through a multi-byte sequence throws here instead of
-            // returning false.
+            // Data that ends partway through a multi-byte sequence is not UTF-8.
             if (num > 1)
             {
-                throw new Exception("非预期的byte格式");
+                return false;
             }
             return true;
         }

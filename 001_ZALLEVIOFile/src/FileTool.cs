@@ -56,11 +56,11 @@ namespace ZALLEVIO.File
             {
                 reVal = Encoding.UTF8;
             }
-            else if (ss.Length >= 3 && ss[0] == 0xFE && ss[1] == 0xFF && ss[2] == 0x00)
+            else if (ss.Length >= 2 && ss[0] == 0xFE && ss[1] == 0xFF)
             {
                 reVal = Encoding.BigEndianUnicode;
             }
-            else if (ss.Length >= 3 && ss[0] == 0xFF && ss[1] == 0xFE && ss[2] == 0x41)
+            else if (ss.Length >= 2 && ss[0] == 0xFF && ss[1] == 0xFE)
             {
                 reVal = Encoding.Unicode;
             }
@@ -109,10 +109,10 @@ namespace ZALLEVIO.File
                 }
             }
             // Reaching the end while continuation bytes are still owed means the last sequence is
-            // cut short, and this throws rather than returning false.
+            // cut short, so the data is not UTF-8.
             if (charByteCounter > 1)
             {
-                throw new Exception("非预期的byte格式");
+                return false;
             }
             return true;
         }
