@@ -30,7 +30,7 @@ namespace ZALLEVIO.Tests
             Assert.True(DataConvert.ToInt64("9000000000.7", ref l));
             Assert.Equal(9000000001L, l);
 
-            foreach (object bad in new object[] { null, DBNull.Value, "abc" })
+            foreach (object bad in new object[] { null, DBNull.Value, "abc", "1e20" })
             {
                 Assert.False(DataConvert.ToInt16(bad, ref s));
                 Assert.False(DataConvert.ToInt32(bad, ref i));

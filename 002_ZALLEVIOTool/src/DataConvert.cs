@@ -39,7 +39,14 @@ namespace ZALLEVIO.Tool
                 success = double.TryParse(value, out doubleValue);
                 if (success)
                 {
-                    result = Convert.ToInt16(doubleValue);
+                    try
+                    {
+                        result = Convert.ToInt16(doubleValue);
+                    }
+                    catch (OverflowException)
+                    {
+                        success = false;
+                    }
                 }
 
             }
@@ -68,7 +75,14 @@ namespace ZALLEVIO.Tool
                 success = double.TryParse(value, out doubleValue);
                 if (success)
                 {
-                    result = Convert.ToInt32(doubleValue);
+                    try
+                    {
+                        result = Convert.ToInt32(doubleValue);
+                    }
+                    catch (OverflowException)
+                    {
+                        success = false;
+                    }
                 }
 
             }
@@ -98,7 +112,14 @@ namespace ZALLEVIO.Tool
                 success = double.TryParse(value, out doubleValue);
                 if (success)
                 {
-                    result = Convert.ToInt64(doubleValue);
+                    try
+                    {
+                        result = Convert.ToInt64(doubleValue);
+                    }
+                    catch (OverflowException)
+                    {
+                        success = false;
+                    }
                 }
 
             }
