@@ -12,6 +12,7 @@ namespace ZALLEVIO.Tests
         {
             public string Name { get; set; }
             public float Price { get; set; }
+            public int? Stock { get; set; }
             public int Count;
         }
 
@@ -113,18 +114,20 @@ namespace ZALLEVIO.Tests
         {
             List<Item> list = new List<Item>
             {
-                new Item { Name = "a", Price = 1.5f, Count = 1 },
+                new Item { Name = "a", Price = 1.5f, Stock = 5, Count = 1 },
                 new Item { Name = "b", Price = 2f, Count = 3 },
             };
 
             DataTable all = DataConvert.ToDataTable(list);
-            Assert.Equal(new[] { "Name", "Price", "Count" }, new[] { all.Columns[0].ColumnName, all.Columns[1].ColumnName, all.Columns[2].ColumnName });
+            Assert.Equal(new[] { "Name", "Price", "Stock", "Count" }, new[] { all.Columns[0].ColumnName, all.Columns[1].ColumnName, all.Columns[2].ColumnName, all.Columns[3].ColumnName });
             Assert.Equal(typeof(decimal), all.Columns["Price"].DataType);
-            Assert.Equal(new object[] { "b", 2m, 3 }, all.Rows[1].ItemArray);
+            Assert.Equal(typeof(int), all.Columns["Stock"].DataType);
+            Assert.Equal(new object[] { "a", 1.5m, 5, 1 }, all.Rows[0].ItemArray);
+            Assert.Equal(new object[] { "b", 2m, DBNull.Value, 3 }, all.Rows[1].ItemArray);
 
             DataTable chosen = DataConvert.ToDataTable(list, new[] { "Name", "Count" });
             Assert.Equal(new object[] { "a", 1 }, chosen.Rows[0].ItemArray);
-            DataTable renamed = DataConvert.ToDataTable(list, new[] { "Name", "Count" }, new[] { "名称", "数量" });
+            DataTable renamed = DataConvert.ToDataTable(list, new[] { "Count", "Name" }, new[] { "数量", "名称" });
             Assert.Equal(3, renamed.Rows[1]["数量"]);
 
             IList<Item> items = DataConvert.ToList<Item>(chosen);
@@ -133,7 +136,7 @@ namespace ZALLEVIO.Tests
 
             DataTable picked = DataConvert.ToDataTable(all.Select("Count > 1"));
             Assert.Single(picked.Rows);
-            Assert.Equal(3, picked.Columns.Count);
+            Assert.Equal(4, picked.Columns.Count);
             Assert.Equal("b", picked.Rows[0]["Name"]);
             Assert.Empty(DataConvert.ToDataTable((DataRow[])null).Columns);
         }

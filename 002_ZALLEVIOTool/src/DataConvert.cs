@@ -452,7 +452,7 @@ namespace ZALLEVIO.Tool
 
                 foreach (PropertyInfo pi in arrPropertyInfo)
                 {
-                    Type colType = (pi.PropertyType == typeof(float) ? typeof(Decimal) : pi.PropertyType);
+                    Type colType = (pi.PropertyType == typeof(float) ? typeof(Decimal) : Nullable.GetUnderlyingType(pi.PropertyType) ?? pi.PropertyType);
                     if (arrPropertyName == null)
                     {
                         dtTable.Columns.Add(pi.Name, colType);
@@ -471,7 +471,7 @@ namespace ZALLEVIO.Tool
                     BindingFlags.Public);
                 foreach (FieldInfo fi in arrFieldInfo)
                 {
-                    Type colType = (fi.FieldType == typeof(float) ? typeof(Decimal) : fi.FieldType);
+                    Type colType = (fi.FieldType == typeof(float) ? typeof(Decimal) : Nullable.GetUnderlyingType(fi.FieldType) ?? fi.FieldType);
                     if (arrPropertyName == null)
                     {
                         dtTable.Columns.Add(fi.Name, colType);
@@ -539,7 +539,7 @@ namespace ZALLEVIO.Tool
                     {
                         for (int i = 0; i < dtTable.Columns.Count; i++)
                         {
-                            dtTable.Columns[i].ColumnName = arrTableColumnName[i];
+                            dtTable.Columns[arrPropertyName[i]].ColumnName = arrTableColumnName[i];
                         }
                     }
                 }
