@@ -73,19 +73,21 @@ namespace ZALLEVIO.Tests
         [Fact]
         public void ReadTextFileWithAndWithoutTitleRow()
         {
-            string path = Write("in.txt", Encoding.UTF8.GetBytes("名字,city\nv1,,v2\n"));
+            string path = Write("in.txt", Encoding.UTF8.GetBytes("名字,city,age\nv1,,30\n"));
 
             DataTable titled = FileTool.ReadTextFile(path, ",", true);
             Assert.Equal("名字", titled.Columns[0].ColumnName);
             Assert.Equal("city", titled.Columns[1].ColumnName);
             Assert.Single(titled.Rows);
-            Assert.Equal(new object[] { "v1", "v2" }, titled.Rows[0].ItemArray);
+            Assert.Equal(new object[] { "v1", "", "30" }, titled.Rows[0].ItemArray);
 
             DataTable plain = FileTool.ReadTextFile(path, ",", false);
             Assert.Equal("item_0", plain.Columns[0].ColumnName);
-            Assert.Equal("item_1", plain.Columns[1].ColumnName);
+            Assert.Equal("item_2", plain.Columns[2].ColumnName);
             Assert.Equal(2, plain.Rows.Count);
-            Assert.Equal(new object[] { "名字", "city" }, plain.Rows[0].ItemArray);
+            Assert.Equal(new object[] { "名字", "city", "age" }, plain.Rows[0].ItemArray);
+
+            Assert.Empty(FileTool.ReadTextFile(Write("empty.txt", new byte[0]), ",", true).Columns);
         }
 
         [Fact]

@@ -264,9 +264,9 @@ namespace ZALLEVIO.File
 
         /// <summary>
         /// Reads a delimited text file into a table whose columns are all strings. The encoding
-        /// comes from EncodingManager.GetType, which opens the file separately. RemoveEmptyEntries
-        /// drops empty fields, so later values shift left into earlier columns. A line with more
-        /// fields than the table has columns makes Rows.Add throw.
+        /// comes from EncodingManager.GetType, which opens the file separately. Empty fields are
+        /// kept, so each value stays in its column. A line with more fields than the table has
+        /// columns makes Rows.Add throw.
         /// </summary>
         public static DataTable ReadTextFile(string filePath, string separator, bool isFirstRowTitle)
         {
@@ -278,14 +278,18 @@ namespace ZALLEVIO.File
 
             FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.Read);
             StreamReader sr = new StreamReader(fs, EncodingManager.GetType(filePath));
-            // The file must contain at least one line, because readLine is split below without a
-            // null check.
+            // An empty file gives an empty table.
             readLine = sr.ReadLine();
+            if (readLine == null)
+            {
+                sr.Close();
+                return dtResult;
+            }
             if (isFirstRowTitle)
             {
                 // Header fields become the column names, and a repeated name makes Columns.Add
                 // throw.
-                allLine = readLine.Split(separatorArr, StringSplitOptions.RemoveEmptyEntries);
+                allLine = readLine.Split(separatorArr, StringSplitOptions.None);
                 foreach (var cell in allLine)
                 {
                     dtResult.Columns.Add(cell, typeof(string));
@@ -293,7 +297,7 @@ namespace ZALLEVIO.File
             }
             else
             {
-                allLine = readLine.Split(separatorArr, StringSplitOptions.RemoveEmptyEntries);
+                allLine = readLine.Split(separatorArr, StringSplitOptions.None);
                 for (int i = 0; i < allLine.Length; i++)
                 {
                     // Columns are named item_0, item_1 and so on, one for each field of the first
@@ -309,7 +313,7 @@ namespace ZALLEVIO.File
 
             while ((readLine = sr.ReadLine()) != null)
             {
-                allLine = readLine.Split(separatorArr, StringSplitOptions.RemoveEmptyEntries);
+                allLine = readLine.Split(separatorArr, StringSplitOptions.None);
                 dtResult.Rows.Add(allLine);
             }
             sr.Close();
