@@ -191,9 +191,9 @@ namespace ZALLEVIO.File
             try
             {
                 //新建文件 
-                if (!System.IO.Directory.Exists(System.IO.Path.GetDirectoryName(filePath)))
+                if (!System.IO.Directory.Exists(System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(filePath))))
                 {
-                    System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(filePath));
+                    System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(filePath)));
                 }
 
                 FileStream fs = new FileStream(filePath, FileMode.Create);
@@ -208,9 +208,8 @@ namespace ZALLEVIO.File
                     value.Append(table.Columns[i].ColumnName + separator);
                 }
 
-                // TrimEnd removes every trailing character found in separator, not just one copy.
-                // With "," a row of "a", "" and "" builds "a,,," and is written as "a".
-                sw.WriteLine(value.ToString().TrimEnd(separator.ToCharArray()));
+                // Only the one separator after the last field is cut, so trailing empty fields stay.
+                sw.WriteLine(value.ToString(0, Math.Max(0, value.Length - separator.Length)));
 
                 //写入数据  
                 foreach (DataRow r in table.Rows)
@@ -229,7 +228,7 @@ namespace ZALLEVIO.File
                         }
 
                     }
-                    sw.WriteLine(value.ToString().TrimEnd(separator.ToCharArray()));
+                    sw.WriteLine(value.ToString(0, Math.Max(0, value.Length - separator.Length)));
                 }
                 //关闭StreamWriter 
                 sw.Close();
@@ -362,9 +361,9 @@ namespace ZALLEVIO.File
             bool isSuccess = true;
             try
             {
-                if (!Directory.Exists(System.IO.Path.GetDirectoryName(filePath)))
+                if (!Directory.Exists(System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(filePath))))
                 {
-                    Directory.CreateDirectory(System.IO.Path.GetDirectoryName(filePath));
+                    Directory.CreateDirectory(System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(filePath)));
                 }
             }
             catch (Exception ex)
