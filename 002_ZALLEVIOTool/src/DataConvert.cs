@@ -579,7 +579,7 @@ namespace ZALLEVIO.Tool
                         {
                             if (propvalue != null && !Convert.IsDBNull(propvalue))
                             {
-                                prop.SetValue(value, propvalue, null);
+                                prop.SetValue(value, prop.PropertyType.IsInstanceOfType(propvalue) ? propvalue : Convert.ChangeType(propvalue, Nullable.GetUnderlyingType(prop.PropertyType) ?? prop.PropertyType), null);
                             }
                             
                         }                       
@@ -646,7 +646,7 @@ namespace ZALLEVIO.Tool
             for (int i = 0; i < k.Length; i++)
             {
                 c = k[i];
-                res.Append((char)((uint)(c - 48) + 8320));
+                res.Append(c == '-' ? '\u208B' : (char)((uint)(c - 48) + 8320));
             }
             return res.ToString();
         }
