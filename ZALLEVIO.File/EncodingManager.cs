@@ -26,21 +26,21 @@ namespace ZALLEVIO.File
         {
             Encoding encoding = Encoding.Default;
             BinaryReader binaryReader = new BinaryReader(fs, Encoding.Default);
-            int num;
-            // A file longer than int.MaxValue fails this parse and leaves num at 0, so no bytes
-            // are read and the empty array is reported as UTF-8.
-            int.TryParse(fs.Length.ToString(), out num);
-            byte[] arrByteData = binaryReader.ReadBytes(num);
+            int length;
+            // A file longer than int.MaxValue fails this parse and leaves length at 0, so no
+            // bytes are read and the empty array is reported as UTF-8.
+            int.TryParse(fs.Length.ToString(), out length);
+            byte[] arrByteData = binaryReader.ReadBytes(length);
             // Plain ASCII data passes the UTF-8 sequence check, so it also comes back as UTF-8.
-            if (EncodingManager.IsUTF8Bytes(arrByteData) || (arrByteData.Length >= 3 && arrByteData[0] == 239 && arrByteData[1] == 187 && arrByteData[2] == 191))
+            if (EncodingManager.IsUTF8Bytes(arrByteData) || (arrByteData.Length >= 3 && arrByteData[0] == 0xEF && arrByteData[1] == 0xBB && arrByteData[2] == 0xBF))
             {
                 encoding = Encoding.UTF8;
             }
-            else if (arrByteData.Length >= 2 && arrByteData[0] == 254 && arrByteData[1] == 255)
+            else if (arrByteData.Length >= 2 && arrByteData[0] == 0xFE && arrByteData[1] == 0xFF)
             {
                 encoding = Encoding.BigEndianUnicode;
             }
-            else if (arrByteData.Length >= 2 && arrByteData[0] == 255 && arrByteData[1] == 254)
+            else if (arrByteData.Length >= 2 && arrByteData[0] == 0xFF && arrByteData[1] == 0xFE)
             {
                 encoding = Encoding.Unicode;
             }
@@ -49,22 +49,23 @@ namespace ZALLEVIO.File
         }
         private static bool IsUTF8Bytes(byte[] arrByteData)
         {
-            int num = 1;
-            byte b;
+            int charByteCounter = 1;
+            byte curByte;
             for (int i = 0; i < arrByteData.Length; i++)
             {
-                b = arrByteData[i];
-                if (num == 1)
+                curByte = arrByteData[i];
+                if (charByteCounter == 1)
                 {
-                    if (b >= 128)
+                    if (curByte >= 0x80)
                     {
                         // Counts the leading 1 bits of a lead byte; for example 0xE4 (1110xxxx)
-                        // gives num 3, so two continuation bytes of the form 10xxxxxx must follow.
-                        while (((b = (byte)(b << 1)) & 0x80) != 0)
+                        // gives charByteCounter 3, so two continuation bytes of the form 10xxxxxx
+                        // must follow.
+                        while (((curByte <<= 1) & 0x80) != 0)
                         {
-                            num++;
+                            charByteCounter++;
                         }
-                        if (num == 1 || num > 6)
+                        if (charByteCounter == 1 || charByteCounter > 6)
                         {
                             return false;
                         }
@@ -72,15 +73,15 @@ namespace ZALLEVIO.File
                 }
                 else
                 {
-                    if ((b & 192) != 128)
+                    if ((curByte & 0xC0) != 0x80)
                     {
                         return false;
                     }
-                    num--;
+                    charByteCounter--;
                 }
             }
             // Data that ends partway through a multi-byte sequence is not UTF-8.
-            if (num > 1)
+            if (charByteCounter > 1)
             {
                 return false;
             }
