@@ -12,7 +12,6 @@ using System.Linq;
 using System.Text;
 using System.IO;
 using System.Data;
-using System.Windows.Forms;
 using System.Web;
 
 
@@ -44,23 +43,23 @@ namespace ZALLEVIO.File
             Encoding reVal = Encoding.Default;
 
             BinaryReader r = new BinaryReader(fs, Encoding.Default);
-            int i;
-            // A length over int.MaxValue fails to parse and leaves i at 0, so nothing is read and
-            // the result is UTF-8.
-            int.TryParse(fs.Length.ToString(), out i);
-            byte[] ss = r.ReadBytes(i);
+            int length;
+            // A length over int.MaxValue fails to parse and leaves length at 0, so nothing is read
+            // and the result is UTF-8.
+            int.TryParse(fs.Length.ToString(), out length);
+            byte[] arrByte = r.ReadBytes(length);
             // The UTF-8 check runs before the byte-order mark tests, so any valid UTF-8 sequence,
             // plain ASCII included, returns UTF8. Only data that fails the check reaches the
             // UTF-16 mark tests.
-            if (IsUTF8Bytes(ss) || (ss.Length >= 3 && ss[0] == 0xEF && ss[1] == 0xBB && ss[2] == 0xBF))
+            if (IsUTF8Bytes(arrByte) || (arrByte.Length >= 3 && arrByte[0] == 0xEF && arrByte[1] == 0xBB && arrByte[2] == 0xBF))
             {
                 reVal = Encoding.UTF8;
             }
-            else if (ss.Length >= 2 && ss[0] == 0xFE && ss[1] == 0xFF)
+            else if (arrByte.Length >= 2 && arrByte[0] == 0xFE && arrByte[1] == 0xFF)
             {
                 reVal = Encoding.BigEndianUnicode;
             }
-            else if (ss.Length >= 2 && ss[0] == 0xFF && ss[1] == 0xFE)
+            else if (arrByte.Length >= 2 && arrByte[0] == 0xFF && arrByte[1] == 0xFE)
             {
                 reVal = Encoding.Unicode;
             }
@@ -126,7 +125,7 @@ namespace ZALLEVIO.File
         {
 
             bool isSuccess = true;
-            MemoryStream M = new MemoryStream(arrByte);
+            MemoryStream memoryStream = new MemoryStream(arrByte);
             // A path starting with "~" is resolved with Server.MapPath, which needs a current HTTP
             // request; other paths are used as given.
             if (!string.IsNullOrEmpty(saveDir) && saveDir.StartsWith("~"))
@@ -145,7 +144,7 @@ namespace ZALLEVIO.File
             {
                 // FileMode.Create overwrites any existing file of the same name.
                 fileoutput = new FileStream(filepath, FileMode.Create);
-                M.WriteTo(fileoutput);
+                memoryStream.WriteTo(fileoutput);
             }
             catch (Exception ex)
             {
@@ -156,12 +155,12 @@ namespace ZALLEVIO.File
             {
                 // The memory stream and the output file are closed whether or not the write
                 // succeeded.
-                M.Close();
+                memoryStream.Close();
                 if (fileoutput != null)
                 {
                     fileoutput.Close();
                 }
-                M = null;
+                memoryStream = null;
                 fileoutput = null;
             }
             return isSuccess;
@@ -256,8 +255,8 @@ namespace ZALLEVIO.File
             // Each path is paired with a FileInfo so the list can be ordered by LastWriteTime,
             // newest first. Take(count) then keeps at most count paths, and none when count is 0
             // or less.
-            IEnumerable<string> fi = Directory.GetFiles(dir, filter).Select(f => new { f, fi = new FileInfo(f) }).OrderByDescending(f => f.fi.LastWriteTime).Select(f => f.fi.FullName).Take(count);
-            return fi.ToArray();
+            IEnumerable<string> files = Directory.GetFiles(dir, filter).Select(f => new { f, fi = new FileInfo(f) }).OrderByDescending(f => f.fi.LastWriteTime).Select(f => f.fi.FullName).Take(count);
+            return files.ToArray();
 
         }
 
