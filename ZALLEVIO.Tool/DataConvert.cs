@@ -133,12 +133,7 @@ namespace ZALLEVIO.Tool
 
         public static bool ToDateTime(object obj, string format, ref System.DateTime time)
         {
-            string[] arrFormat;
-            bool flag;
-            string[] strArray2 = new string[] { format };
-            arrFormat = strArray2;
-            flag = ToDateTime(obj, arrFormat, ref time);
-            return flag;
+            return ToDateTime(obj, new string[] { format }, ref time);
         }
 
         private static bool ToDateTime(object obj, string[] arrFormat, ref System.DateTime time)
@@ -336,21 +331,21 @@ namespace ZALLEVIO.Tool
                 {
                     foreach (Dictionary<string, object> dictionary in arrayList)
                     {
-                        if (dictionary.Keys.Count<string>() == 0)
+                        if (dictionary.Keys.Count == 0)
                         {
                             return dataTable;
                         }
                         if (dataTable.Columns.Count == 0)
                         {
-                            foreach (string current in dictionary.Keys)
+                            foreach (string key in dictionary.Keys)
                             {
-                                dataTable.Columns.Add(current, typeof(string));
+                                dataTable.Columns.Add(key, typeof(string));
                             }
                         }
                         DataRow dataRow = dataTable.NewRow();
-                        foreach (string current in dictionary.Keys)
+                        foreach (string key in dictionary.Keys)
                         {
-                            dataRow[current] = dictionary[current];
+                            dataRow[key] = dictionary[key];
                         }
                         dataTable.Rows.Add(dataRow);
                     }
@@ -561,16 +556,16 @@ namespace ZALLEVIO.Tool
             IList<T> list = new List<T>();
 
             T value = default(T);
-            foreach (DataRow item in table.Rows)
+            foreach (DataRow row in table.Rows)
             {
                 value = Activator.CreateInstance<T>();
                
 
 
-                foreach (DataColumn item2 in item.Table.Columns)
+                foreach (DataColumn column in row.Table.Columns)
                 {
-                    object propvalue = item[item2.ColumnName];
-                    PropertyInfo prop = value.GetType().GetProperty(item2.ColumnName);
+                    object propvalue = row[column.ColumnName];
+                    PropertyInfo prop = value.GetType().GetProperty(column.ColumnName);
                
                     if (prop != null)
                     {
@@ -622,19 +617,19 @@ namespace ZALLEVIO.Tool
         }
         private static string GetDoubleFormat(int unit)
         {
-            string decimalsForamt = string.Empty;
+            string decimalsFormat = string.Empty;
 
             if (unit <= 0)
             {
-                decimalsForamt = "0";
+                decimalsFormat = "0";
             }
             else
             {
-                decimalsForamt = decimalsForamt.PadLeft(unit, '0');
-                decimalsForamt = "0." + decimalsForamt;
+                decimalsFormat = decimalsFormat.PadLeft(unit, '0');
+                decimalsFormat = "0." + decimalsFormat;
             }
 
-            return decimalsForamt;
+            return decimalsFormat;
         }
 
 
@@ -642,11 +637,11 @@ namespace ZALLEVIO.Tool
         {
             StringBuilder res = new StringBuilder();
             char c;
-            string k = num.ToString();
-            for (int i = 0; i < k.Length; i++)
+            string numText = num.ToString();
+            for (int i = 0; i < numText.Length; i++)
             {
-                c = k[i];
-                res.Append(c == '-' ? '\u208B' : (char)((uint)(c - 48) + 8320));
+                c = numText[i];
+                res.Append(c == '-' ? '\u208B' : (char)(c - '0' + '\u2080'));
             }
             return res.ToString();
         }
